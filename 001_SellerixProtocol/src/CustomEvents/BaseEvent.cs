@@ -1,0 +1,30 @@
+using JetBrains.Annotations;
+using Sellerix.Protocol.BaseNetwork;
+using Sellerix.Protocol.CustomOperations;
+using Sellerix.Protocol.RequestAndResponse;
+using Sellerix.Types.Interfaces;
+
+namespace Sellerix.Protocol.CustomEvents
+{
+    /// <summary>
+    /// Server-pushed message: sends a response contract plus changed data to one peer under this
+    /// event's code.
+    /// </summary>
+    [PublicAPI]
+    public abstract class BaseEvent<T, TCodeType, TR1> : NetworkAction<T, TCodeType>, IBaseEvent
+        where T : IBaseResponse
+        where TCodeType : struct
+        where TR1 : IBaseDTO
+    {
+        protected void LogEvent(T response)
+        {
+            LogDTO("Event", response);
+        }
+
+        public void Send(T dataContract, TR1 changePropertiesDTO, IPeer peer)
+        {
+            // The peer does the actual sending; this only supplies the event code.
+            peer.Send(Code, dataContract, changePropertiesDTO);
+        }
+    }
+}
