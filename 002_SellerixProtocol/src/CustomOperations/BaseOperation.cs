@@ -6,11 +6,6 @@ using Sellerix.Protocol.RequestAndResponse;
 
 namespace Sellerix.Protocol.CustomOperations
 {
-    public delegate TResponse OperationRequestHandler<in TRequest, TResponse, TR1>(TRequest request, IPeer peer,
-        out TR1 changedDTO) where TResponse: IBaseResponse where TR1: IBaseDTO;
-    public delegate TResult OperationRequestAsyncHandler<in TRequest, TResult>(TRequest request,
-        IPeer peer);
-    
     public abstract class BaseOperation : BaseNetwork.NetworkAction
     {
         #region Abstract

@@ -12,7 +12,7 @@ namespace Sellerix.Protocol.Server
     public interface IOperationHandlerBindings<TChangedDTO> where TChangedDTO : IBaseDTO
     {
         void BindHandler<TRequest, TResponse, TCodeType, TErrorType>(
-            BaseOperation<TRequest, TResponse, TCodeType, TErrorType> baseOperation,
+            BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TChangedDTO> baseOperation,
             OperationHandler<TRequest, TResponse, TChangedDTO> handler)
             where TRequest : IBaseRequest
             where TResponse : IBaseResponse
@@ -23,7 +23,7 @@ namespace Sellerix.Protocol.Server
         /// Takes a factory rather than an instance so each request gets its own handler.
         /// </summary>
         void BindHandlerAsync<TRequest, TResponse, TCodeType, TErrorType>(
-            BaseOperation<TRequest, TResponse, TCodeType, TErrorType> baseOperation,
+            BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TChangedDTO> baseOperation,
             Func<OperationHandlerAsync<TRequest, TResponse, TChangedDTO>> handler)
             where TRequest : IBaseRequest
             where TResponse : IBaseResponse

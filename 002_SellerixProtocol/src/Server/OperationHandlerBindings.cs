@@ -24,7 +24,7 @@ namespace Sellerix.Protocol.Server
         private readonly Dictionary<byte, Func<IOperationHandlerAsync<TChangedDTO>>> _onRequestHandlerAsync = new Dictionary<byte, Func<IOperationHandlerAsync<TChangedDTO>>>();
 
         public void BindHandler<TRequest, TResponse, TCodeType, TErrorType>(
-                    BaseOperation<TRequest, TResponse, TCodeType, TErrorType> baseOperation,
+                    BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TChangedDTO> baseOperation,
                     OperationHandler<TRequest, TResponse, TChangedDTO> handler)
                     where TRequest : IBaseRequest
                     where TResponse : IBaseResponse
@@ -37,7 +37,7 @@ namespace Sellerix.Protocol.Server
         }
 
         public void BindHandlerAsync<TRequest, TResponse, TCodeType, TErrorType>(
-            BaseOperation<TRequest, TResponse, TCodeType, TErrorType> baseOperation,
+            BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TChangedDTO> baseOperation,
             Func<OperationHandlerAsync<TRequest, TResponse, TChangedDTO>> handler)
             where TRequest : IBaseRequest
             where TResponse : IBaseResponse

@@ -1,0 +1,6 @@
+namespace Sellerix.Protocol.CustomEvents
+{
+    public interface IBaseEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Sellerix.Protocol.BaseNetwork;
+
+namespace Sellerix.Protocol.CustomOperations
+{
+    public interface IBaseOperation : INetworkAction
+    {
+        short ErrorCode { get; }
+    }
+}

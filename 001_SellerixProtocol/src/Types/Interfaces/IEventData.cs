@@ -1,0 +1,6 @@
+namespace Sellerix.Protocol.Types.Interfaces
+{
+    public interface IEventData
+    {
+    }
+}

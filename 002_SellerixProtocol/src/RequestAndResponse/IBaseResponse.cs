@@ -1,0 +1,9 @@
+using Sellerix.Types.Interfaces;
+
+namespace Sellerix.Protocol.RequestAndResponse
+{
+    public interface IBaseResponse : IBaseDTO
+    {
+        string ResponseMessage { get; }
+    }
+}
