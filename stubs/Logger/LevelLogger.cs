@@ -1,15 +1,12 @@
 // Stand-in for the maker's Sellerix.Logger library, which can't be had: a logger that writes the
-// lines at or above its level to a text writer.
+// lines at or above its level to standard error.
 using System;
-using System.IO;
 
 namespace Sellerix.Logger
 {
     public class LevelLogger
     {
         public LogLevel Level { get; set; } = LogLevel.Info;
-
-        public TextWriter Writer { get; set; } = Console.Error;
 
         public bool IsEnabled(LogLevel level) => level >= Level;
 
@@ -18,7 +15,7 @@ namespace Sellerix.Logger
             if (!IsEnabled(level))
                 return;
             // Without arguments the text is written as it is, so braces in it need no escaping.
-            Writer.WriteLine("{0} {1}", level, args.Length == 0 ? format : string.Format(format, args));
+            Console.Error.WriteLine("{0} {1}", level, args.Length == 0 ? format : string.Format(format, args));
         }
     }
 }
