@@ -103,4 +103,20 @@ namespace Sellerix.Protocol.Tests
             OnOperationRequestAsync(operation, System.Text.Encoding.UTF8.GetBytes(json), peer, CancellationToken.None,
                 NullLogger.Instance);
     }
+
+#pragma warning disable CS0618 // the obsolete constructor and method leave the server without a logger
+    public class LoggerlessServer(IOperationHandlers<Changed> handlers)
+        : OperationServer<OpCode, ErrCode, Changed, Peer, Reply>(new JsonProtocolSerializer(), handlers)
+    {
+        protected override Reply ResponseInstance() => new Reply();
+
+        public Task<Reply> Handle(IBaseOperation operation, string json, Peer peer, bool obsoleteMethod)
+        {
+            var bytes = System.Text.Encoding.UTF8.GetBytes(json);
+            return obsoleteMethod
+                ? OnOperationRequestAsync(operation, bytes, peer, CancellationToken.None)
+                : OnOperationRequestAsync(operation, bytes, peer, CancellationToken.None, null);
+        }
+    }
+#pragma warning restore CS0618
 }

@@ -50,6 +50,20 @@ namespace Sellerix.Protocol.Tests
             Assert.Equal(code, reply.ReturnCode);
             Assert.Equal(failure == "own code" ? partial : null, reply.Response);
         }
+
+        [Theory]
+        [InlineData(false, "{}", 0)]
+        [InlineData(true, "{}", 0)]
+        [InlineData(false, "null", 30)]
+        public async Task ServerWithoutLoggerSendsOneReply(bool obsoleteMethod, string json, short code)
+        {
+            _bindings.BindHandlerAsync(_buy, () => new AsyncHandler(_ => Tuple.Create(new Response(), new Changed())));
+
+            var reply = await new LoggerlessServer(_bindings).Handle(_buy, json, _peer, obsoleteMethod);
+
+            Assert.Same(reply, Assert.Single(_peer.Sent).Data);
+            Assert.Equal(code, reply.ReturnCode);
+        }
     }
 
     public class OperationHandlerBindingsTests

@@ -107,11 +107,8 @@ namespace Sellerix.Protocol.Server
                     }
                     else
                     {
-                        // Here logger is null, so Logger may also be null and this call would
-                        // throw; that exception escapes the try through the generic catch and is
-                        // reported as a failed request after the success response was already
-                        // sent.
-                        Logger.LogDebug("[{0}] '{1}' Request success: peer={2}", baseOperation.Code, baseOperation.CodeName, peer.Id);
+                        // Logger is null too after the obsolete constructor.
+                        Logger?.LogDebug("[{0}] '{1}' Request success: peer={2}", baseOperation.Code, baseOperation.CodeName, peer.Id);
                     }
                 }
 
@@ -159,7 +156,7 @@ namespace Sellerix.Protocol.Server
                 peer.Send(baseOperation.Code, operationResponse, changeDto);
 
                 if (string.IsNullOrWhiteSpace(response?.ResponseMessage))
-                    Logger.LogDebug("[{0}] '{1}' Request success: peer={2}", baseOperation.Code, baseOperation.CodeName, peer.Id);
+                    Logger?.LogDebug("[{0}] '{1}' Request success: peer={2}", baseOperation.Code, baseOperation.CodeName, peer.Id);
 
                 return operationResponse;
             }
@@ -220,10 +217,12 @@ namespace Sellerix.Protocol.Server
         private static void ProcessException(IBaseOperation operation, TPeer peer,
             TOperationResponse operationResponse, Exception e, ILogger logger)
         {
-            // logger may be null here and is passed on unchecked; LogException then dereferences
-            // it.
+            // Without a logger the static fallback logs, as the obsolete path does.
             operationResponse.SetResponse(e.Message, operation.ErrorCode, logger, logLevel: null);
-            LogException(logger, operation, peer.Id, e);
+            if (logger != null)
+                LogException(logger, operation, peer.Id, e);
+            else
+                LogException(operation, peer.Id, e);
         }
         
         [Obsolete("Please use method with 'logger' parameter")]
