@@ -11,17 +11,17 @@ namespace Sellerix.Protocol.CustomEvents
     /// event's code.
     /// </summary>
     [PublicAPI]
-    public abstract class BaseEvent<T, TCodeType, TR1> : NetworkAction<T, TCodeType>, IBaseEvent
+    public abstract class BaseEvent<T, TCodeType, TChangedDTO> : NetworkAction<T, TCodeType>, IBaseEvent
         where T : IBaseResponse
         where TCodeType : struct
-        where TR1 : IBaseDTO
+        where TChangedDTO : IBaseDTO
     {
         protected void LogEvent(T response)
         {
             LogDTO("Event", response);
         }
 
-        public void Send(T dataContract, TR1 changePropertiesDTO, IPeer peer)
+        public void Send(T dataContract, TChangedDTO changePropertiesDTO, IPeer peer)
         {
             // The peer does the actual sending; this only supplies the event code.
             peer.Send(Code, dataContract, changePropertiesDTO);

@@ -107,8 +107,8 @@ namespace Sellerix.Protocol.CustomOperations
     /// Base operation
     /// Client requests operation, and on server operation huge by number code request 
     /// </summary>
-    public abstract class BaseOperation<TRequest, TResponse, TR1>: BaseOperation 
-        where TRequest: IBaseRequest where TResponse: IBaseResponse where TR1: IBaseDTO
+    public abstract class BaseOperation<TRequest, TResponse, TChangedDTO>: BaseOperation 
+        where TRequest: IBaseRequest where TResponse: IBaseResponse where TChangedDTO: IBaseDTO
     {
         #region Public
         
@@ -120,9 +120,9 @@ namespace Sellerix.Protocol.CustomOperations
         /// <summary>
         /// Delegate event on request operation
         /// </summary>
-        public OperationRequestHandler<TRequest, TResponse, TR1> OnRequestHandler = null;
+        public OperationRequestHandler<TRequest, TResponse, TChangedDTO> OnRequestHandler = null;
         
-        public OperationRequestAsyncHandler<TRequest, Task<Tuple<TResponse, TR1>>> OnRequestHandlerAsync = null;
+        public OperationRequestAsyncHandler<TRequest, Task<Tuple<TResponse, TChangedDTO>>> OnRequestHandlerAsync = null;
         
         /// <summary>
         /// Sync entry point. Order matters: validate, log the request, run the handler, then attach
@@ -141,7 +141,7 @@ namespace Sellerix.Protocol.CustomOperations
         
             LogRequest(request);
         
-            TR1 changePropertiesDTO = DefaultChangedProperties();
+            TChangedDTO changePropertiesDTO = DefaultChangedProperties();
             try {
                 // OnRequestHandler must be set before a valid request arrives, or the null
                 // delegate throws and the generic catch turns it into ErrorCode.
@@ -182,11 +182,11 @@ namespace Sellerix.Protocol.CustomOperations
             // before the handler runs.
             await Task.Run(() => LogRequest(request));
         
-            TR1 changePropertiesDTO = DefaultChangedProperties();
+            TChangedDTO changePropertiesDTO = DefaultChangedProperties();
             try {
                 var response = await OnRequestHandlerAsync(request, peer);
                 // The changed DTO is taken only when the handler completes. On a throw it stays
-                // default(TR1), so nothing is attached to the reply.
+                // default(TChangedDTO), so nothing is attached to the reply.
                 changePropertiesDTO = response.Item2;
                 await Task.Run(() => LogResponse(response.Item1));
                 operationResponse.SetParameters(response.Item1);
@@ -212,10 +212,10 @@ namespace Sellerix.Protocol.CustomOperations
         /// <summary>
         /// For reference types this is null, meaning "no changes" to Process.
         /// </summary>
-        private static TR1 DefaultChangedProperties() => default(TR1);
+        private static TChangedDTO DefaultChangedProperties() => default(TChangedDTO);
 
         private static void ProcessAndSendOperationResponse(IOperationResponse operationResponse, string userId,
-            TR1 changePropertiesDTO)
+            TChangedDTO changePropertiesDTO)
         {
             Process(operationResponse, changePropertiesDTO);
 
@@ -228,10 +228,10 @@ namespace Sellerix.Protocol.CustomOperations
             }
         }
         
-        private static void Process(IOperationResponse operationResponse, TR1 changePropertiesDTO)
+        private static void Process(IOperationResponse operationResponse, TChangedDTO changePropertiesDTO)
         {
-            // When TR1 is a reference type, null means nothing changed, and nothing is added to
-            // the reply. A value-type TR1 is never null, so it is always attached.
+            // When TChangedDTO is a reference type, null means nothing changed, and nothing is added to
+            // the reply. A value-type TChangedDTO is never null, so it is always attached.
             if (changePropertiesDTO != null) {
                 LogDTO("Changed", changePropertiesDTO);
                 operationResponse.AddToParameters(changePropertiesDTO);

@@ -13,16 +13,16 @@ namespace Sellerix.Protocol.CustomOperations
     /// logs both sides and turns any exception into an error response carrying a code.
     /// </summary>
     [PublicAPI]
-    public abstract class BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TR1> :
+    public abstract class BaseOperation<TRequest, TResponse, TCodeType, TErrorType, TChangedDTO> :
         NetworkAction<TRequest, TCodeType>, IBaseOperation
         where TRequest : IBaseRequest
         where TResponse : IBaseResponse
         where TCodeType : struct
         where TErrorType : struct
-        where TR1 : IBaseDTO
+        where TChangedDTO : IBaseDTO
     {
-        public OperationRequestHandler<TRequest, TResponse, TR1> OnRequestHandler;
-        public OperationRequestAsyncHandler<TRequest, Task<Tuple<TResponse, TR1>>> OnRequestHandlerAsync;
+        public OperationRequestHandler<TRequest, TResponse, TChangedDTO> OnRequestHandler;
+        public OperationRequestAsyncHandler<TRequest, Task<Tuple<TResponse, TChangedDTO>>> OnRequestHandlerAsync;
         private short? _errorCode;
         private string _errorCodeName;
 
@@ -66,7 +66,7 @@ namespace Sellerix.Protocol.CustomOperations
             {
                 // Throws NullReferenceException if no handler is assigned; the generic catch turns
                 // that into an ErrorCode response.
-                TResponse response = OnRequestHandler(request, peer, out TR1 changePropertiesDTO);
+                TResponse response = OnRequestHandler(request, peer, out TChangedDTO changePropertiesDTO);
                 LogResponse(response);
                 operationResponse.SetParameters(response);
 
@@ -156,7 +156,7 @@ namespace Sellerix.Protocol.CustomOperations
         /// <summary>
         /// Changed data is logged even when null, but is only added to the response when present.
         /// </summary>
-        private void Process(IOperationResponse operationResponse, TR1 changePropertiesDTO)
+        private void Process(IOperationResponse operationResponse, TChangedDTO changePropertiesDTO)
         {
             LogChanged(changePropertiesDTO);
             if (changePropertiesDTO != null)

@@ -3,5 +3,5 @@ namespace Sellerix.Protocol.CustomOperations
     /// <summary>
     /// Changed data comes back through the out parameter, separate from the response.
     /// </summary>
-    public delegate TR OperationRequestHandler<in T, out TR, TR1>(T request, IPeer peer, out TR1 changePropertiesDTO);
+    public delegate TR OperationRequestHandler<in T, out TR, TChangedDTO>(T request, IPeer peer, out TChangedDTO changePropertiesDTO);
 }
